@@ -34,6 +34,14 @@ namespace EPiServer.MarketingAutomation.HubSpotService
         private string UserAgent = "EPiServer Hubspot Provider";
         private ILog _log;
 
+        /// <summary>
+        /// Base address of the API, from the appSettings key HubSpotApiUrl; the real API when unset.
+        /// </summary>
+        private static string ApiBaseUrl
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["HubSpotApiUrl"] ?? "https://api.hubapi.com"; }
+        }
+
         public HubSpotService()
         {
         }
@@ -80,7 +88,7 @@ namespace EPiServer.MarketingAutomation.HubSpotService
         public void Login(string hapikey)
         {
             this.hapikey = hapikey;
-            string apiUrl = "https://api.hubapi.com/contacts/v1/properties";
+            string apiUrl = ApiBaseUrl + "/contacts/v1/properties";
             string method = "GET";
 
             try
@@ -126,13 +134,13 @@ namespace EPiServer.MarketingAutomation.HubSpotService
                 return contactDef;
             }
 
-            string apiUrl = "https://api.hubapi.com/contacts/v1/properties";
+            string apiUrl = ApiBaseUrl + "/contacts/v1/properties";
             string method = "GET";
             string responseMessage = CallHubSpot(apiUrl, method);
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             serializer.RegisterConverters(new[] { new HubSpotJSONConvertor() });
-            dynamic obj = serializer.Deserialize(responseMessage, typeof(object));
+            dynamic obj = serializer.Deserialize(responseMessage, typeof(object[]));
             try
             {
                 // The reply is used as an array of property objects, each with a name; the name
@@ -204,7 +212,7 @@ namespace EPiServer.MarketingAutomation.HubSpotService
                     break;
             }
 
-            string apiUrl = String.Format("https://api.hubapi.com/contacts/v1/contact/{0}/profile", email);
+            string apiUrl = String.Format("{0}/contacts/v1/contact/{1}/profile", ApiBaseUrl, email);
             string method = "GET";
             string responseMessage = CallHubSpot(apiUrl, method);
             // Wrapping the reply in one named property gives Json.NET a single root element, so
@@ -276,8 +284,8 @@ namespace EPiServer.MarketingAutomation.HubSpotService
                 // If no field is named email, the segment is left empty.
                 string apiUrl =
                     String.Format(
-                        "https://api.hubapi.com/contacts/v1/contact/createOrUpdate/email/{0}/",
-                        email);
+                        "{0}/contacts/v1/contact/createOrUpdate/email/{1}/",
+                        ApiBaseUrl, email);
                 string method = "POST";
                 string responseMessage = CallHubSpot(apiUrl, method, package);
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -353,11 +361,8 @@ namespace EPiServer.MarketingAutomation.HubSpotService
 
         private static byte[] GetBytes(string str)
         {
-            // Copies the string's in-memory characters at two bytes each, so "ab" yields four
-            // bytes.
-            byte[] bytes = new byte[str.Length * 2];
-            Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
-            return bytes;
+            // Encodes the JSON body as UTF-8, as the API expects.
+            return System.Text.Encoding.UTF8.GetBytes(str);
         }
 
         private static string PropToJSON(List<props> ps)
