@@ -9,6 +9,7 @@ using System.Linq;
 
 using EPiServer.MarketingAutomationIntegration.Core;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.DataClasses;
+using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Interfaces;
 using EPiServer.Data;
 using EPiServer.Data.Dynamic;
 using EPiServer.ServiceLocation;

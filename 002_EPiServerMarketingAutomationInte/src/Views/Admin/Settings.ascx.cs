@@ -30,7 +30,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Views.Admin
 			// Populate settings
 			this.HubSpotSettings = this.CurrentProvider.Settings as HubSpotSettings;
 
-			if ((HubSpotSettings != null) && (!String.IsNullOrEmpty(HubSpotSettings.ApiKey)))
+			if (!this.IsPostBack && (HubSpotSettings != null) && (!String.IsNullOrEmpty(HubSpotSettings.ApiKey)))
 			{
 				this.uxApiKey.Text = this.HubSpotSettings.ApiKey;
 			}
