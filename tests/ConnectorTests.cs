@@ -164,7 +164,7 @@ namespace Tests
             WorkingContext.Current.ActiveProvider = ReadyProvider();
             Assert.Equal("Contact", lists.GetContactLists().Single().Name);
             Assert.Equal("HubSpot.Contact", lists.GetDatabases().Single().ParentName);
-            var columns = new ListService().GetListColumns(0).ToList();
+            var columns = lists.GetListColumns(0).ToList();
             Assert.Contains("vid", columns);
             Assert.Contains("hubspotscore", columns);
             Assert.DoesNotContain(columns, c => c.StartsWith("hs_"));

@@ -19,8 +19,9 @@ namespace Tests
 
         public StandIn()
         {
-            // Under Mono the first HttpContext made outside a hosted site swaps in a web configuration
-            // system that finds no web.config; the App.config one is put back after it.
+            // Under Mono, web configuration (read for cookies inside a request) needs the site's
+            // paths, and the first HttpContext made outside a hosted site swaps in a web
+            // configuration system that finds no web.config; the App.config one is put back after it.
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
             var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
