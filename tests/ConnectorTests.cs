@@ -139,6 +139,11 @@ namespace Tests
             var context = InRequest(() => provider.UpsertTrackingCookie(email));
             Assert.Equal(email, context.Response.Cookies["_hubspotmai_trk"].Value);
             Assert.NotNull(ProfileOf(email));
+
+            // A cookie the visitor already sends stays persistent, and a failed save is not an empty id.
+            var again = InRequest(() => provider.UpsertTrackingCookie(email), email);
+            Assert.True(again.Response.Cookies["_hubspotmai_trk"].Expires > DateTime.Now);
+            Assert.Throws<ApplicationException>(() => provider.SaveObject(new Dictionary<string, string> { { "firstname", "Ann" } }, "ProfileToSave"));
         }
 
         [Fact]

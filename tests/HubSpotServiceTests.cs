@@ -80,6 +80,10 @@ namespace Tests
             Assert.Contains(new KeyValuePair<string, string>("email", ann), byVid);
             Assert.Contains(new KeyValuePair<string, string>("firstname", "Ann"), byVid);
             Assert.NotEqual(vid, annVid);
+
+            // An unknown contact is no contact, and a save that gets no reply throws.
+            Assert.Empty(service.GetContact(new Dictionary<string, object> { { "email", StandIn.Email("none") } }));
+            Assert.Throws<ApplicationException>(() => service.SaveContact(new Dictionary<string, string> { { "firstname", "Nobody" } }));
         }
 
         [Fact]

@@ -215,6 +215,10 @@ namespace EPiServer.MarketingAutomation.HubSpotService
             string apiUrl = String.Format("{0}/contacts/v1/contact/{1}/profile", ApiBaseUrl, email);
             string method = "GET";
             string responseMessage = CallHubSpot(apiUrl, method);
+            if (String.IsNullOrEmpty(responseMessage))
+            {
+                return contact;
+            }
             // Wrapping the reply in one named property gives Json.NET a single root element, so
             // the XML document has the root EPiServerHubSpot with the reply's fields beneath it.
             var node = JsonConvert.DeserializeXmlNode("{EPiServerHubSpot:" + responseMessage + "}");
@@ -288,6 +292,10 @@ namespace EPiServer.MarketingAutomation.HubSpotService
                         ApiBaseUrl, email);
                 string method = "POST";
                 string responseMessage = CallHubSpot(apiUrl, method, package);
+                if (String.IsNullOrWhiteSpace(responseMessage))
+                {
+                    LogErrors("Could not save contact to HubSpot.");
+                }
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 serializer.RegisterConverters(new[] { new HubSpotJSONConvertor() });
                 dynamic obj = serializer.Deserialize(responseMessage, typeof(object));

@@ -43,6 +43,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
                 if (cookie != null)
                 {
                     cookie.Value = value.ToString();
+                    cookie.Expires = DateTime.Now.AddYears(1);
                     HttpContext.Current.Response.Cookies.Set(cookie);
                 }
                 else

@@ -245,7 +245,11 @@ namespace EPiServer.MarketingAutomationIntegration
 					vid = profileAttributes["email"].ToString();
 				}
 			}
-			catch{}
+			catch (Exception ex)
+			{
+				Log.Error(ex.Message);
+				throw;
+			}
 			return vid;
 		}
 
