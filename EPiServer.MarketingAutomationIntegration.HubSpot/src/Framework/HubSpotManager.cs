@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using EPiServer.MarketingAutomation.HubSpotService;
 using EPiServer.MarketingAutomation.HubSpotService.Contracts.Interfaces;
 using EPiServer.MarketingAutomationIntegration.Domain;
+using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Constants;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.DataClasses;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Interfaces;
 using EPiServer.MarketingAutomationIntegration.Core;
@@ -130,7 +131,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
                     // Unlike GetContactLists, this entry has Id 0 and declares support for visitor
                     // groups and dynamic content.
                     Id = 0,
-                    Name = "Contact",
+                    Name = HubSpotConstants.DatabaseName,
                     ParentName = "HubSpot.Contact",
                     FeatureSupport = new FeatureSupport()
                     {

@@ -8,6 +8,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
 using EPiServer.MarketingAutomationIntegration.Core;
+using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Constants;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.DataClasses;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Interfaces;
 using EPiServer.Data;
@@ -26,9 +27,8 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
         /// <returns>Cookie value</returns>
         public string GetTrackingCookie()
         {
-            // Same literal as HubSpotConstants.CookieName; returns null outside a request or when
-            // the cookie is missing or empty.
-            return Utilities.GetTrackingCookie("_hubspotmai_trk");
+            // Returns null outside a request or when the cookie is missing or empty.
+            return Utilities.GetTrackingCookie(HubSpotConstants.CookieName);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using EPiServer.Framework.Localization;
 using EPiServer.MarketingAutomationIntegration.Core;
 using EPiServer.MarketingAutomationIntegration.Helpers;
+using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Constants;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.DataClasses;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Contracts.Interfaces;
 using EPiServer.MarketingAutomationIntegration.HubSpot.Framework;
@@ -190,7 +191,7 @@ namespace EPiServer.MarketingAutomationIntegration
 		public virtual void PushDataToConnector(Dictionary<string, string> profileAttributes, string cookieValue = null)
 		{
 			HubSpotManager.SaveContact(profileAttributes);
-			ProviderRepository.UpsertTrackingCookie("_hubspotmai_trk", cookieValue);
+			ProviderRepository.UpsertTrackingCookie(HubSpotConstants.CookieName, cookieValue);
 		}
 
 		public override IProviderSettings Settings
@@ -260,7 +261,7 @@ namespace EPiServer.MarketingAutomationIntegration
 		/// <param name="objectType"></param>
 		public override void UpsertTrackingCookie(string cookieValue, string objectType = "")
 		{
-			ProviderRepository.UpsertTrackingCookie("_hubspotmai_trk", cookieValue);
+			ProviderRepository.UpsertTrackingCookie(HubSpotConstants.CookieName, cookieValue);
 		}
 	}
 }
