@@ -12,7 +12,6 @@ namespace EPiServer.MarketingAutomation.HubSpotService
 {
     using log4net;
     using MarketingAutomation.HubSpotService.Contracts.Helpers;
-    using MarketingAutomation.HubspotService.Contracts.Helpers;
     using MarketingAutomation.HubSpotService.Contracts.Interfaces;
     using Newtonsoft.Json;
     using System;
@@ -188,7 +187,7 @@ namespace EPiServer.MarketingAutomation.HubSpotService
             foreach (KeyValuePair<string, object> field in lookupCriteria)
             {
                 email = field.Value.ToString();
-                key = field.Key.ToString();
+                key = field.Key;
                 break;
             }
 

@@ -192,8 +192,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
             }
             catch (Exception ex)
             {
-                var message = $"HubSpotSettings Error - {ex.Message}";
-                Log.Error(message);
+                Log.Error($"HubSpotSettings Error - {ex.Message}");
                 // Rethrows after logging and keeps the original stack trace; the finally block
                 // still logs the end message.
                 throw;
@@ -236,8 +235,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
         /// <param name="lookupCriteria">defines criteria to search for in Contact DB Table</param>
         public List<KeyValuePair<string, string>> GetContact(Dictionary<string, object> lookupCriteria)
         {
-            var records = Service.GetContact(lookupCriteria);
-            return records;
+            return Service.GetContact(lookupCriteria);
         }
 
         /// <summary>
@@ -277,8 +275,7 @@ namespace EPiServer.MarketingAutomationIntegration.HubSpot.Framework
             }
             catch (Exception ex)
             {
-                var message = ex.Message;
-                Log.Error(message);
+                Log.Error(ex.Message);
                 throw;
             }
             finally

@@ -1,7 +1,7 @@
 /*
  * One property/value pair of a contact, as PropToJSON writes it into the properties package.
  */
-namespace EPiServer.MarketingAutomation.HubspotService.Contracts.Helpers
+namespace EPiServer.MarketingAutomation.HubSpotService.Contracts.Helpers
 {
     public class props
     {

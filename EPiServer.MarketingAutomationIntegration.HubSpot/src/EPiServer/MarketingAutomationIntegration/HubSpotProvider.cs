@@ -72,10 +72,8 @@ namespace EPiServer.MarketingAutomationIntegration
 			else
 			{
 				// User is not authenticated, link to internal settings page
-				var isHttps = HttpContext.Current.Request.Url.ToString();
-
 				// Set the host correctly with the correct port number for Hubspot
-				var currentUri = new Uri(isHttps);
+				var currentUri = new Uri(HttpContext.Current.Request.Url.ToString());
 				var host = currentUri.Scheme + "://" + currentUri.Host + ":" + currentUri.Port;
 
 				var settingsUrl = ModuleHelper.GetConnectorSettingsUrlString();
@@ -166,11 +164,11 @@ namespace EPiServer.MarketingAutomationIntegration
 
 			if (!emailKvp.Equals(default(KeyValuePair<string, string>)))
 			{
-				if (String.IsNullOrEmpty(emailKvp.Value.ToString()))
+				if (String.IsNullOrEmpty(emailKvp.Value))
 				{
 					attributes.Remove(emailKvp.Key);
 				}
-				else if (!StringHelper.IsValidEmail(emailKvp.Value.ToString()))
+				else if (!StringHelper.IsValidEmail(emailKvp.Value))
 				{
 					throw new ArgumentException("Could not submit form, email of profile is invalid.", "email");
 				}
@@ -227,7 +225,7 @@ namespace EPiServer.MarketingAutomationIntegration
 			hubSpotSettings.ApiKey = SecurityHelper.Protect(this.Name, hubSpotSettings.ApiKey);
 			hubSpotSettings.LastUpdated = DateTime.Now;
 			Log.InfoFormat("HubSpot settings have been passed to base Save settings.");
-			return base.SaveSettings((IProviderSettings)hubSpotSettings);
+			return base.SaveSettings(hubSpotSettings);
 		}
 
 		/// <summary>
@@ -241,9 +239,9 @@ namespace EPiServer.MarketingAutomationIntegration
 			try
 			{
 				HubSpotManager.SaveContact(profileAttributes);
-				if (profileAttributes.ContainsKey("email") && profileAttributes["email"] != null && profileAttributes["email"].ToString() != string.Empty)
+				if (profileAttributes.ContainsKey("email") && profileAttributes["email"] != null && profileAttributes["email"] != string.Empty)
 				{
-					vid = profileAttributes["email"].ToString();
+					vid = profileAttributes["email"];
 				}
 			}
 			catch (Exception ex)
