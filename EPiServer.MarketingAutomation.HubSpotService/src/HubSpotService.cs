@@ -221,29 +221,28 @@ namespace EPiServer.MarketingAutomation.HubSpotService
             // Wrapping the reply in one named property gives Json.NET a single root element, so
             // the XML document has the root EPiServerHubSpot with the reply's fields beneath it.
             var node = JsonConvert.DeserializeXmlNode("{EPiServerHubSpot:" + responseMessage + "}");
-            var xnl = node.SelectNodes("EPiServerHubSpot/properties");
-            foreach (XmlNode xn in xnl)
+            foreach (XmlNode propertiesNode in node.SelectNodes("EPiServerHubSpot/properties"))
             {
-                if (xn.HasChildNodes)
+                if (propertiesNode.HasChildNodes)
                 {
                     long vid = 0;
                     // Reads the record id from the sibling vid element; vid stays 0 if the text
                     // does not parse.
-                    long.TryParse(xn.ParentNode["vid"].InnerText, out vid);
+                    long.TryParse(propertiesNode.ParentNode["vid"].InnerText, out vid);
                     
                     contact.Add(new KeyValuePair<string, string>("vid", vid.ToString()));
 
-                    foreach (XmlNode xns in xn.ChildNodes)
+                    foreach (XmlNode propertyNode in propertiesNode.ChildNodes)
                     {
-                        if (xns.HasChildNodes)
+                        if (propertyNode.HasChildNodes)
                         {
                             // Each property element can hold several children, but only the first
                             // one named "value" is taken as that property's value.
-                            foreach (XmlNode xnv in xns.ChildNodes)
+                            foreach (XmlNode valueNode in propertyNode.ChildNodes)
                             {
-                                if (xnv.Name == "value")
+                                if (valueNode.Name == "value")
                                 {
-                                    contact.Add(new KeyValuePair<string, string>(xns.Name, xnv.InnerText));
+                                    contact.Add(new KeyValuePair<string, string>(propertyNode.Name, valueNode.InnerText));
                                     break;
                                 }
                             }
